@@ -11,7 +11,7 @@ namespace WordPs
     {
         static void Main(string[] args)
         {
-            string docFileName = Directory.GetCurrentDirectory() + "\\source.docx";
+            string docFileName = Path.Combine(Directory.GetCurrentDirectory(), "source.docx");
             Process(docFileName);
             Console.WriteLine("请按任意键退出...");
             Console.Read();
@@ -25,9 +25,7 @@ namespace WordPs
             {
                 Console.WriteLine(i + "," + doc.Sections[0].Paragraphs[i].ChildObjects.Count);
             }
-            // The ".docx" text is stripped wherever it appears in the path, not only at the end,
-            // before "_new.docx" is added.
-            doc.SaveToFile(docFileName.Replace(".docx", "") + "_new.docx", FileFormat.Docx);
+            doc.SaveToFile(Path.ChangeExtension(docFileName, null) + "_new.docx", FileFormat.Docx);
             doc.Close();
         }
 
@@ -50,7 +48,7 @@ namespace WordPs
                 ProcessParagraphs(ref doc, i);
             }
             //另存文档
-            doc.SaveToFile(docFileName.Replace(".docx", "") + "_new.docx", FileFormat.Docx);
+            doc.SaveToFile(Path.ChangeExtension(docFileName, null) + "_new.docx", FileFormat.Docx);
             //结束
             doc.Close();
         }
