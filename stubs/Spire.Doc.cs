@@ -68,7 +68,7 @@ namespace Spire.Doc.Documents
 
         public Document Document { get; }
 
-        public List<Fields.Run> ChildObjects => element.Elements<W.Run>().Select(r => new Fields.Run(r)).ToList();
+        public List<Fields.Run> ChildObjects => element.Elements<W.Run>().Select(r => new Fields.Run()).ToList();
 
         public string StyleName => element.ParagraphProperties?.ParagraphStyleId?.Val?.Value ?? "";
 
@@ -98,11 +98,5 @@ namespace Spire.Doc.Fields
 {
     public class Run
     {
-        internal readonly W.Run Element;
-
-        internal Run(W.Run element)
-        {
-            Element = element;
-        }
     }
 }
