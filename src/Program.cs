@@ -88,7 +88,7 @@ namespace WordPs
                 }
             }
             // The table is keyed on the whole marker, so a repeated marker is expanded only once.
-            // The string Replace below still rewrites every occurrence of it.
+            // The paragraph's Replace below still rewrites every occurrence of it.
             Hashtable Tab = new Hashtable();
             //1、分析【】出现的次数
             Regex r = new Regex(@"【(.*?)】", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -121,14 +121,11 @@ namespace WordPs
                         // Each distinct non-blank marker k becomes "k\rk\r" + abstract text +
                         // "\r", so the marker appears twice and the abstract follows. Example:
                         // "【1】" becomes "【1】\r【1】\r" + abstract + "\r".
-                        tmp = tmp.Replace(k, k + "\r" + k + "\r" + strAbstractText + "\r");
+                        doc.Sections[0].Paragraphs[iPara].Replace(k, k + "\r" + k + "\r" + strAbstractText + "\r", true, false);
                         iNum++;
                     }
                 }
             }
-            //3、如果存在东西被替换，那么将内容回写到段落
-            if (iNum > 0)
-                doc.Sections[0].Paragraphs[iPara].Text = tmp;
             if (iNum > 0)
                 return true;
             else

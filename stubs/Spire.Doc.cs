@@ -1,5 +1,6 @@
 // Stand-in for Spire.Doc, which no registry here serves: only the members that WordPs calls,
 // handing the .docx work on to DocumentFormat.OpenXml.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -73,23 +74,58 @@ namespace Spire.Doc.Documents
         public string StyleName => element.ParagraphProperties?.ParagraphStyleId?.Val?.Value ?? "";
 
         // A line break inside the paragraph reads as "\r", and each "\r" is written back as one.
-        public string Text
+        public string Text => string.Concat(Units().Select(e => e is W.Text ? e.InnerText : e is W.Break ? "\r" : "\t"));
+
+        private List<OpenXmlElement> Units() => element.Elements<W.Run>().SelectMany(r => r.ChildElements)
+            .Where(e => e is W.Text || e is W.Break || e is W.TabChar).ToList();
+
+        private static int Length(OpenXmlElement unit) => unit is W.Text t ? t.Text.Length : 1;
+
+        // Each match is rewritten in place, so every other run, field and image of the paragraph stays.
+        public int Replace(string given, string replace, bool caseSensitive, bool wholeWord)
         {
-            get => string.Concat(element.Elements<W.Run>().SelectMany(r => r.ChildElements)
-                .Select(e => e is W.Text ? e.InnerText : e is W.Break ? "\r" : e is W.TabChar ? "\t" : ""));
-            set
+            if (wholeWord)
+                throw new NotSupportedException("This stand-in replaces parts of words only.");
+            StringComparison comparison = caseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            int count = 0;
+            for (int at = Text.IndexOf(given, comparison); at >= 0; at = Text.IndexOf(given, at + replace.Length, comparison), count++)
             {
-                foreach (W.Run run in element.Elements<W.Run>().ToList())
-                    run.Remove();
-                W.Run newRun = element.AppendChild(new W.Run());
-                string[] lines = value.Split('\r');
-                for (int i = 0; i < lines.Length; i++)
+                List<OpenXmlElement> units = Units();
+                int i = 0, start = 0;
+                while (start + Length(units[i]) <= at)
+                    start += Length(units[i++]);
+                // A text that the match begins inside is split there.
+                if (at > start)
                 {
-                    if (i > 0)
-                        newRun.AppendChild(new W.Break());
-                    newRun.AppendChild(new W.Text(lines[i]) { Space = SpaceProcessingModeValues.Preserve });
+                    W.Text head = (W.Text)units[i];
+                    units[i] = head.InsertAfterSelf(new W.Text(head.Text.Substring(at - start)) { Space = SpaceProcessingModeValues.Preserve });
+                    head.Text = head.Text.Substring(0, at - start);
+                    head.Space = SpaceProcessingModeValues.Preserve;
+                }
+                // The new text goes in front of the match, in the run and formatting where the match begins.
+                string[] lines = replace.Split('\r');
+                for (int j = 0; j < lines.Length; j++)
+                {
+                    if (j > 0)
+                        units[i].InsertBeforeSelf(new W.Break());
+                    units[i].InsertBeforeSelf(new W.Text(lines[j]) { Space = SpaceProcessingModeValues.Preserve });
+                }
+                // The matched characters go, from the units at and after the match's start.
+                for (int left = given.Length; left > 0; i++)
+                {
+                    int length = Length(units[i]);
+                    if (length > left)
+                    {
+                        W.Text tail = (W.Text)units[i];
+                        tail.Text = tail.Text.Substring(left);
+                        tail.Space = SpaceProcessingModeValues.Preserve;
+                    }
+                    else
+                        units[i].Remove();
+                    left -= length;
                 }
             }
+            return count;
         }
     }
 }

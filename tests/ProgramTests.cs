@@ -10,7 +10,8 @@ namespace WordPs.Tests
 {
     public class ProgramTests
     {
-        // Writes source.docx into a new folder whose name holds ".docx"; each paragraph is "style|text".
+        // Writes source.docx into a new folder whose name holds ".docx"; each paragraph is "style|text",
+        // and each further "|text" adds a bold run.
         static string WriteSource(params string[] paragraphs)
         {
             string dir = Directory.CreateTempSubdirectory("in.docx").FullName;
@@ -18,7 +19,8 @@ namespace WordPs.Tests
             using (WordprocessingDocument package = WordprocessingDocument.Create(fileName, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
             {
                 package.AddMainDocumentPart().Document = new W.Document(new W.Body(paragraphs.Select(p => p.Split('|')).Select(p =>
-                    new W.Paragraph(new W.ParagraphProperties(new W.ParagraphStyleId { Val = p[0] }), new W.Run(new W.Text(p[1]))))));
+                    new W.Paragraph(p.Skip(1).Select((t, i) => new W.Run(new W.RunProperties { Bold = i > 0 ? new W.Bold() : null }, new W.Text(t)))
+                        .Prepend<DocumentFormat.OpenXml.OpenXmlElement>(new W.ParagraphProperties(new W.ParagraphStyleId { Val = p[0] }))))));
             }
             return fileName;
         }
@@ -33,7 +35,7 @@ namespace WordPs.Tests
         [Fact]
         public void ProgramWritesMarkersTwiceWithTheAbstract()
         {
-            string source = WriteSource("1|Title", "2|The abstract", "|Keywords", "|【A】 and 【B】, 【A】 again");
+            string source = WriteSource("1|Title", "2|The abstract", "|Keywords", "|【A】 and 【|B】, 【A】 again");
             ProcessStartInfo start = new ProcessStartInfo("dotnet", typeof(Program).Assembly.Location)
             {
                 WorkingDirectory = Path.GetDirectoryName(source),
@@ -53,6 +55,8 @@ namespace WordPs.Tests
             Assert.Equal(new[] { "Title", "The abstract", "Keywords",
                 "【A】\r【A】\rThe abstract\r and 【B】\r【B】\rThe abstract\r, 【A】\r【A】\rThe abstract\r again" },
                 result.Sections[0].Paragraphs.Select(p => p.Text));
+            using (WordprocessingDocument package = WordprocessingDocument.Open(Path.Combine(Path.GetDirectoryName(source), "source_new.docx"), false))
+                Assert.Equal(", 【A】【A】The abstract again", package.MainDocumentPart.Document.Body.Descendants<W.Run>().Single(r => r.RunProperties?.Bold != null).InnerText);
         }
 
         [Fact]
