@@ -75,16 +75,16 @@ namespace WordPs
             // checked for the style named "2", because the loop stops at 1.
             if (iPara > 2)
             {
-                int iii = iPara;
-                while (iii >= 1)
+                int iAbstract = iPara;
+                while (iAbstract >= 1)
                 {
-                    string sty = doc.Sections[0].Paragraphs[iii].StyleName;
+                    string sty = doc.Sections[0].Paragraphs[iAbstract].StyleName;
                     if (sty.Equals("2"))
                     {
-                        strAbstractText = doc.Sections[0].Paragraphs[iii].Text;
+                        strAbstractText = doc.Sections[0].Paragraphs[iAbstract].Text;
                         break;
                     }
-                    iii--;
+                    iAbstract--;
                 }
             }
             // The table is keyed on the whole marker, so a repeated marker is expanded only once.
