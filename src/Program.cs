@@ -89,7 +89,7 @@ namespace WordPs
             }
             // The table is keyed on the whole marker, so a repeated marker is expanded only once.
             // The paragraph's Replace below still rewrites every occurrence of it.
-            Hashtable Tab = new Hashtable();
+            Hashtable markers = new Hashtable();
             //1、分析【】出现的次数
             Regex r = new Regex(@"【(.*?)】", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             MatchCollection mc = r.Matches(tmp);
@@ -97,18 +97,18 @@ namespace WordPs
             {
                 for (int i = 0; i < mc.Count; i++)
                 {
-                    string item1 = mc[i].Groups[0].ToString();
-                    string item2 = mc[i].Groups[1].ToString();
-                    if (Tab.ContainsKey(item1))
+                    string marker = mc[i].Groups[0].ToString();
+                    string content = mc[i].Groups[1].ToString();
+                    if (markers.ContainsKey(marker))
                         continue;
                     else
-                        Tab.Add(item1, item2);
+                        markers.Add(marker, content);
                 }
             }
             // 2、遍历文档中的【】，括号内有内容的，复制一份并附上摘要文本
-            if (Tab.Count > 0)
+            if (markers.Count > 0)
             {
-                IDictionaryEnumerator ide = Tab.GetEnumerator();
+                IDictionaryEnumerator ide = markers.GetEnumerator();
                 while (ide.MoveNext())
                 {
                     string k = ide.Key.ToString();
