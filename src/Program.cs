@@ -121,7 +121,7 @@ namespace WordPs
                         // Each distinct non-blank marker k becomes "k\rk\r" + abstract text +
                         // "\r", so the marker appears twice and the abstract follows. Example:
                         // "【1】" becomes "【1】\r【1】\r" + abstract + "\r".
-                        doc.Sections[0].Paragraphs[iPara].Replace(k, k + "\r" + k + "\r" + strAbstractText + "\r", true, false);
+                        oPrgh.Replace(k, k + "\r" + k + "\r" + strAbstractText + "\r", true, false);
                         iNum++;
                     }
                 }
